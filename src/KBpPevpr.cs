@@ -365,13 +365,13 @@ namespace KBpPevprBD
             {
                 p_data_out = 0;
                 p_txtError = comexc.Message;
-                return 0;
+                return 1;
             }
             catch (System.TimeoutException timeproblem)
             {
                 p_data_out = 0;
                 p_txtError = timeproblem.Message;
-                return 0;
+                return 1;
             }
             catch (System.Exception e)
             {
