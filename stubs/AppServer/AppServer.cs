@@ -44,12 +44,16 @@ namespace AppServer
         }
 
         /// <summary>
-        /// Writes the value, with arrays in braces.
+        /// Writes the value, with arrays in braces and null as "null".
         /// </summary>
         private static string Texto(object valor)
         {
             object[] arreglo = valor as object[];
-            return arreglo == null ? Convert.ToString(valor) : "{" + string.Join(", ", Array.ConvertAll(arreglo, Texto)) + "}";
+            if (arreglo != null)
+            {
+                return "{" + string.Join(", ", Array.ConvertAll(arreglo, Texto)) + "}";
+            }
+            return valor == null ? "null" : Convert.ToString(valor);
         }
 
         /// <summary>
