@@ -23,18 +23,7 @@ namespace KBpPevprBD.Tests
         }
 
         [Fact]
-        public void ProgramLoginReturnsZeroAndTheServerDataOut()
-        {
-            KBpPevpr cliente = new KBpPevpr();
-            cliente.Set_Appserver("127.0.0.1", servidor.Puerto.ToString());
-            object salida;
-            string error;
-            Assert.Equal(0, cliente.ProgramLogin(new object[] { "ana" }, out salida, out error));
-            Assert.Equal(new object[] { "ana" }, salida);
-        }
-
-        [Fact]
-        public void RefusedLoginReturnsOneAndTheServerText()
+        public void ProgramLoginReturnsOneAndTheServerTextOrZeroAndTheServerDataOut()
         {
             KBpPevpr cliente = new KBpPevpr();
             cliente.Set_Appserver("127.0.0.1", servidor.Puerto.ToString());
@@ -42,6 +31,8 @@ namespace KBpPevprBD.Tests
             string error;
             Assert.Equal(1, cliente.ProgramLogin(new object[] { "" }, out salida, out error));
             Assert.StartsWith("Usuario vacío", error);
+            Assert.Equal(0, cliente.ProgramLogin(new object[] { "ana" }, out salida, out error));
+            Assert.Equal(new object[] { "ana" }, salida);
         }
 
         [Fact]
