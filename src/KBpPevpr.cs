@@ -115,16 +115,7 @@ namespace KBpPevprBD
             catch (System.TimeoutException timeproblem)
             {
                 this.InicializaServer();
-                Result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                if (Result == null)
-                {
-                    return System.DBNull.Value;
-                }
-                else
-                {
-                    return Result;
-                }
+                throw new System.Runtime.InteropServices.COMException(timeproblem.GetType().FullName + Message);
             }
             catch (System.Exception e)
             {
@@ -576,11 +567,7 @@ namespace KBpPevprBD
             catch (System.TimeoutException timeproblem)
             {
                 this.InicializaServer();
-                object[] arr_pdata_in = (object[])pDataIN;
-                object[] arr_pdata_out;
-                int result = com.EjecutarSQL(arr_pdata_in, out arr_pdata_out, out pStError);
-                pDataOUT = arr_pdata_out;
-                return result;
+                throw new System.Runtime.InteropServices.COMException(timeproblem.GetType().FullName + "  " + Message);
             }
             catch (System.Exception e)
             {
