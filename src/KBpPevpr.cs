@@ -583,8 +583,12 @@ namespace KBpPevprBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // The new channel replaces com. Every later call, including the retries, goes through
-            // it.
+            // The old channel is aborted and the new one replaces com. Every later call, including
+            // the retries, goes through it.
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = new ServiceWrapper<KBpPevprBD.ServiceReference.IAppServerService>(valueA, valueB).Channel;
         }
 
@@ -594,8 +598,9 @@ namespace KBpPevprBD
         }
 
         /// <summary>
-        /// Close on a faulted channel throws, so a faulted channel is aborted instead. The cast
-        /// assumes com is the proxy created in Set_Appserver, which implements IClientChannel.
+        /// Close on a faulted channel throws, so a faulted channel is aborted instead, as is one
+        /// whose Close fails. The cast assumes com is the proxy created in Set_Appserver, which
+        /// implements IClientChannel.
         /// </summary>
         public void Dispose()
         {
@@ -607,7 +612,18 @@ namespace KBpPevprBD
                     channel.Abort();
                     return;
                 }
-                channel.Close();
+                try
+                {
+                    channel.Close();
+                }
+                catch (System.ServiceModel.CommunicationException)
+                {
+                    channel.Abort();
+                }
+                catch (System.TimeoutException)
+                {
+                    channel.Abort();
+                }
             }
         }
     }
