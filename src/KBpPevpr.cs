@@ -15,7 +15,7 @@ namespace KBpPevprBD
     [Guid("488B86DD-A99A-4DFB-B16D-54F088035C38")]
     public interface IKBpPevpr
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
 
         int Generic(Object pDataIN, out Object pDataOUT);
@@ -53,8 +53,8 @@ namespace KBpPevprBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         /// <summary>
         /// Rebuilds the channel from the last Set_Appserver values and then logs in again with the
@@ -65,7 +65,7 @@ namespace KBpPevprBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // A return of 1 means the login failed, so the caller gets the server's error text as
             // a COMException instead of a retry on a session that is not logged in.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -579,17 +579,17 @@ namespace KBpPevprBD
         /// Must be called before any other member, because com is null until then. Both values are
         /// kept so that InicializaServer can build the same channel again.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             // The old channel is aborted and the new one replaces com. Every later call, including
             // the retries, goes through it.
             if (com != null)
             {
                 ((IClientChannel)com).Abort();
             }
-            com = new ServiceWrapper<KBpPevprBD.ServiceReference.IAppServerService>(valueA, valueB).Channel;
+            com = new ServiceWrapper<KBpPevprBD.ServiceReference.IAppServerService>(host, port).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
