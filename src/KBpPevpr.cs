@@ -494,9 +494,8 @@ namespace KBpPevprBD
         {
             try
             {
-                object[] inicializados = (object[])pDataIN;
-                int result = com.GenerarRMT(inicializados);
-                return result;
+                object[] arrDataIN = (object[])pDataIN;
+                return com.GenerarRMT(arrDataIN);
             }
             catch (System.ServiceModel.FaultException SE)  //error of type Fault
             {
