@@ -2,7 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using KactusDiscovery;
-using KBpPevprBD;
 using KBpPevprBD.ServiceReference;
 
 namespace KBpPevprBD
@@ -142,7 +141,7 @@ namespace KBpPevprBD
                 Params = "";
             }
             object[] arrParams;
-            if (Params is object[] && !(Params is System.DBNull))
+            if (Params is object[])
             {
                 arrParams = (object[])Params;
             }
