@@ -328,7 +328,7 @@ namespace KBpPevprBD
 
         #endregion
 
-        #region IKBAppServer Members
+        #region IKBpPevpr Members
         /// <summary>
         /// Returns 0 on success and 1 on error. p_data_in is stored before the call so that
         /// InicializaServer can repeat the same login later.
@@ -370,7 +370,7 @@ namespace KBpPevprBD
         }
         #endregion
 
-        #region IKBAppServer Members
+        #region IKBpPevpr Members
         /// <summary>
         /// A DBNull input is sent as { "" }. Any other input must be an object[], and that cast is
         /// outside the try.
